@@ -1,0 +1,7 @@
+public enum EMonkeyState
+{
+    None,
+    Idle,
+    Patrolling,
+    Alarmed
+}

@@ -1,0 +1,7 @@
+public enum ETinkerState
+{
+    None,
+    Idle,
+    Patrolling,
+    Hunting
+}
