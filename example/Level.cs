@@ -15,6 +15,16 @@ using UnityEngine.UI;
 /// </summary>
 public class Level
 {
+    public const string Usage = "commands: walk X Z, look X Z, press E|LeftControl, click N, wait SECONDS, quit";
+
+    // Each doll's riddle, then its answers: the first is the right one.
+    public static readonly string[][] Riddles =
+    {
+        new[] { "What has keys but opens no lock?", "A piano", "A door", "A jailer" },
+        new[] { "What gets wetter the more it dries?", "A towel", "The rain", "A sponge" },
+        new[] { "What has hands but cannot clap?", "A clock", "A doll", "A glove" },
+    };
+
     public GameObject Player;
     public GameObject Tinker;
     public GameObject Monkey;
@@ -49,18 +59,12 @@ public class Level
             level.AnswerButtons[i] = answerTexts[i].gameObject.AddComponent<Button>();
         }
         canvas.SetActive(false);
-        string[][] riddles =
-        {
-            new[] { "What has keys but opens no lock?", "A piano", "A door", "A jailer" },
-            new[] { "What gets wetter the more it dries?", "A towel", "The rain", "A sponge" },
-            new[] { "What has hands but cannot clap?", "A clock", "A doll", "A glove" },
-        };
         GameObject[] prefabs = new GameObject[3];
         for (int i = 0; i < 3; i++)
         {
             prefabs[i] = Make("Doll" + (i + 1), Vector3.zero, null, "Interact");
             Box(prefabs[i], new Vector3(0, 1, 0), new Vector3(0.8f, 2, 0.8f), false);
-            Add<DialogueController>(prefabs[i], ("dialogue", riddles[i][0]), ("dialogueText", riddleText), ("answers", riddles[i].Skip(1).ToArray()),
+            Add<DialogueController>(prefabs[i], ("dialogue", Riddles[i][0]), ("dialogueText", riddleText), ("answers", Riddles[i].Skip(1).ToArray()),
                 ("answerText", answerTexts), ("answerButton", level.AnswerButtons), ("dialogueCanvas", canvas));
             Zone(prefabs[i]);
             Engine.ToPrefab(prefabs[i]);
@@ -85,7 +89,7 @@ public class Level
         {
             Make("PatrolPoint", point, null, "PatrolPoint");
         }
-        level.Tinker = Make("Tinker", new Vector3(15, 0, 15), null, "Tinker");
+        level.Tinker = Make("Tinker", new Vector3(12, 0, 12), null, "Tinker");
         level.Tinker.AddComponent<NavMeshAgent>();
         Box(level.Tinker, new Vector3(0, 1.25f, 0), new Vector3(1, 2.5f, 1), true);
         AudioSource scream = Sound(level.Tinker, Clips(2, "TinkerScream")[0]);
@@ -119,21 +123,24 @@ public class Level
         jumpScare.AddComponent<JumpScareController>();
         Text("JumpScareImage", "THE TINKER", jumpScare.transform);
 
-        // The level starts: each script's Start runs and the dolls are placed.
-        Engine.Step();
+        // The level starts: the scripts start and place the dolls, which start in the next frame.
+        Engine.Run(2 * Engine.StepTime);
         return level;
     }
 
     public string Layout()
     {
-        IEnumerable<string> dolls = GameObject.FindGameObjectsWithTag("Interact").Where(o => o.GetComponent<DialogueController>() != null).Select(o => $"{o.name} {At(o)}");
-        IEnumerable<string> patrol = GameObject.FindGameObjectsWithTag("PatrolPoint").Select(At);
-        return $"dolls: {string.Join(", ", dolls)}\ndoor {At(Door)}\npatrol points: {string.Join(", ", patrol)}\n{Status()}";
+        return $"door {At(Door)}\npatrol points: {string.Join(", ", GameObject.FindGameObjectsWithTag("PatrolPoint").Select(At))}\n{Status()}";
     }
 
+    /// <summary>
+    /// Where the player (and whether crouched), the Tinker, the monkey and the dolls stand.
+    /// </summary>
     public string Status()
     {
-        return $"player {At(Player)}, Tinker {(Tinker.activeSelf ? At(Tinker) : "switched off")}, monkey {At(Monkey)}";
+        IEnumerable<string> dolls = GameObject.FindGameObjectsWithTag("Interact").Where(o => o.GetComponent<DialogueController>() != null).Select(o => $"{o.name} {At(o)}");
+        string crouched = Player.transform.localScale.y < 1 ? " crouched" : "";
+        return $"player {At(Player)}{crouched}, Tinker {(Tinker.activeSelf ? At(Tinker) : "switched off")}, monkey {At(Monkey)}, dolls: {string.Join(", ", dolls)}";
     }
 
     /// <summary>
@@ -173,7 +180,7 @@ public class Level
                 Door.GetComponent<SceneChanger>().ExitApplication();
                 return false;
             default:
-                Console.WriteLine("commands: walk X Z, look X Z, press E|LeftControl, click N, wait SECONDS, quit");
+                Console.WriteLine(Usage);
                 break;
         }
         return true;
@@ -213,7 +220,7 @@ public class Level
     /// <summary>
     /// Adds a script and sets its serialized fields, private ones too, as the loader does.
     /// </summary>
-    static T Add<T>(GameObject owner, params (string field, object value)[] fields) where T : Component, new()
+    public static T Add<T>(GameObject owner, params (string field, object value)[] fields) where T : Component, new()
     {
         T component = owner.AddComponent<T>();
         foreach ((string field, object value) in fields)

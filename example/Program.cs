@@ -5,7 +5,7 @@ using UnityEngine;
 // the input.
 Level level = Level.Build();
 Console.WriteLine(level.Layout());
-Console.WriteLine("commands: walk X Z, look X Z, press E|LeftControl, click N, wait SECONDS, quit");
+Console.WriteLine(Level.Usage);
 string command;
 while ((command = Console.ReadLine()) != null)
 {
@@ -16,9 +16,9 @@ while ((command = Console.ReadLine()) != null)
             break;
         }
     }
-    catch (FormatException)
+    catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException)
     {
-        Console.WriteLine("commands: walk X Z, look X Z, press E|LeftControl, click N, wait SECONDS, quit");
+        Console.WriteLine(Level.Usage);
         continue;
     }
     Console.WriteLine(level.Status());

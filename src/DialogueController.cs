@@ -71,6 +71,9 @@ public class DialogueController : MonoBehaviour , IInteractable
     {
         for (int i = 0; i < answerText.Length; i++)
         {
+            // The listeners of an earlier Interact go first, so a click runs only this answer.
+            answerButton[i].onClick.RemoveAllListeners();
+
             // Correctness is matched by text, so any answer equal in text to answers[0] counts as
             // correct.
             if (answerText[i].text == answers[0])

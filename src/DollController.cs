@@ -71,9 +71,9 @@ public class DollController : MonoBehaviour
 
         if (newSpawnLocation != null)
         {
+            occupiedSpawnPoints.RemoveAll(spawnPoint => spawnPoint.position == interactedObjectTransform.position);
             interactedObjectTransform.position = newSpawnLocation.position;
             interactedObjectTransform.rotation = newSpawnLocation.rotation;
-            occupiedSpawnPoints.Remove(interactedObjectTransform);
             occupiedSpawnPoints.Add(newSpawnLocation);
         }
         else

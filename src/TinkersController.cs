@@ -191,14 +191,6 @@ public class TinkersController : MonoBehaviour
         SetState(ETinkerState.Hunting);
         StopAllCoroutines();
 
-        // With TargetLockTime at 0 or less no lock is taken, and the Tinker runs to where the
-        // target was when the hunt started.
-        if (TargetLockTime > 0)
-        {
-            bTargetLocked = true;
-            StartCoroutine(TargetLock());
-        }
-        
         // Only the Player tag counts as a player hunt. This flag selects the jump scare over a
         // return to Idle on arrival, and it enables the hunting music.
         if(NewTarget.CompareTag("Player")) {
@@ -207,6 +199,14 @@ public class TinkersController : MonoBehaviour
         else
         {
             bIsHuntingPlayer = false;
+        }
+
+        // With TargetLockTime at 0 or less no lock is taken, and the Tinker runs to where the
+        // target was when the hunt started.
+        if (TargetLockTime > 0)
+        {
+            bTargetLocked = true;
+            StartCoroutine(TargetLock());
         }
     }
 

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's core (UnityEngine): objects, components, the frame loop, time,
-// input and logging. Not Unity: only what the game's scripts call, plus the host side (Engine, the
-// Press / SetAxis input calls) that the example and the tests use to run a level.
+// input and logging. Not Unity: only what the game's scripts call, plus the host side (Engine,
+// Input.Press / SetAxis) that the example and the tests use to run a level.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -15,15 +15,12 @@ namespace UnityEngine
     public static class Engine
     {
         public const float StepTime = 0.02f;
-
         public static readonly List<string> Lines = new List<string>();
-
         public static string SceneLoaded;
 
         internal static double now;
         internal static readonly List<GameObject> scene = new List<GameObject>();
         internal static readonly List<GameObject> toDestroy = new List<GameObject>();
-        static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 
         public static void Reset()
         {
@@ -37,15 +34,12 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Keeps a built object out of the scene, as a prefab asset is, so it is only copied.
+        /// Takes a built object out of the scene, as a prefab asset is, so it is only copied.
         /// </summary>
         public static void ToPrefab(GameObject prefab)
         {
             scene.Remove(prefab);
-            foreach (Transform child in prefab.transform.children)
-            {
-                ToPrefab(child.gameObject);
-            }
+            prefab.transform.children.ForEach(child => ToPrefab(child.gameObject));
         }
 
         public static void Run(float seconds)
@@ -66,39 +60,22 @@ namespace UnityEngine
                 Send(behaviour, "Start");
             }
             Each("FixedUpdate");
-            foreach (AI.NavMeshAgent agent in Live<AI.NavMeshAgent>().Where(a => a.enabled))
-            {
-                agent.Move(StepTime);
-            }
+            Live<AI.NavMeshAgent>().ForEach(agent => agent.Move(StepTime));
             Physics.Triggers();
             Each("Update");
-            foreach (MonoBehaviour behaviour in Live<MonoBehaviour>())
-            {
-                behaviour.Resume();
-            }
-            foreach (Animator animator in Live<Animator>().Where(a => a.enabled))
-            {
-                animator.Play(StepTime);
-            }
-            foreach (GameObject gone in toDestroy.ToList())
-            {
-                gone.Remove();
-            }
+            Live<MonoBehaviour>().ForEach(behaviour => behaviour.Resume());
+            Live<Animator>().ForEach(animator => animator.Play(StepTime));
+            toDestroy.ForEach(gone => gone.Remove());
             toDestroy.Clear();
             Present();
         }
 
         /// <summary>
-        /// The components of type T on the scene's active objects, as the frame starts.
+        /// The components of type T on the scene's active objects.
         /// </summary>
-        internal static List<T> Live<T>()
-        {
-            return scene.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<T>()).ToList();
-        }
+        internal static List<T> Live<T>() => scene.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<T>()).ToList();
 
-        /// <summary>
-        /// An object switched off or destroyed earlier in the pass is passed over.
-        /// </summary>
+        // Passes over what an earlier call of the same pass switched off.
         static void Each(string message)
         {
             foreach (MonoBehaviour behaviour in Live<MonoBehaviour>())
@@ -115,19 +92,12 @@ namespace UnityEngine
         /// </summary>
         internal static void SendMessage(GameObject target, string message, params object[] args)
         {
-            foreach (MonoBehaviour behaviour in target.components.OfType<MonoBehaviour>().ToList())
-            {
-                Send(behaviour, message, args);
-            }
+            target.components.OfType<MonoBehaviour>().ToList().ForEach(behaviour => Send(behaviour, message, args));
         }
 
         static void Send(MonoBehaviour behaviour, string message, params object[] args)
         {
-            (Type, string) key = (behaviour.GetType(), message);
-            if (!methods.TryGetValue(key, out MethodInfo method))
-            {
-                method = methods[key] = key.Item1.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            }
+            MethodInfo method = behaviour.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
             if (method != null && method.GetParameters().Length == args.Length)
             {
                 Guard(() => method.Invoke(behaviour, BindingFlags.DoNotWrapExceptions, null, args, null));
@@ -191,53 +161,31 @@ namespace UnityEngine
             set { objectName = value; }
         }
 
-        public static implicit operator bool(Object o)
-        {
-            return !(o is null) && !o.destroyed;
-        }
+        public static implicit operator bool(Object o) => !(o is null) && !o.destroyed;
 
         // A destroyed object equals null, as in Unity.
-        public static bool operator ==(Object a, Object b)
-        {
-            bool aGone = !a, bGone = !b;
-            return aGone || bGone ? aGone && bGone : ReferenceEquals(a, b);
-        }
+        public static bool operator ==(Object a, Object b) => !a || !b ? !a && !b : ReferenceEquals(a, b);
 
-        public static bool operator !=(Object a, Object b)
-        {
-            return !(a == b);
-        }
+        public static bool operator !=(Object a, Object b) => !(a == b);
 
-        public override bool Equals(object other)
-        {
-            return other is Object o && this == o;
-        }
+        public override bool Equals(object other) => other is Object o && this == o;
 
-        public override int GetHashCode()
-        {
-            return base.GetHashCode();
-        }
+        public override int GetHashCode() => base.GetHashCode();
 
         /// <summary>
         /// The object goes at the end of the frame.
         /// </summary>
-        public static void Destroy(Object obj)
-        {
-            Engine.toDestroy.Add(obj is Component component ? component.gameObject : (GameObject)obj);
-        }
+        public static void Destroy(Object obj) => Engine.toDestroy.Add(obj as GameObject ?? ((Component)obj).gameObject);
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
-            GameObject copy = ((GameObject)(Object)original).Copy(null);
+            GameObject copy = (original as GameObject).Copy(null);
             copy.transform.position = position;
             copy.transform.rotation = rotation;
-            return (T)(Object)copy;
+            return copy as T;
         }
 
-        public static T FindFirstObjectByType<T>() where T : Object
-        {
-            return Engine.Live<T>().FirstOrDefault();
-        }
+        public static T FindFirstObjectByType<T>() where T : Object => Engine.Live<T>().FirstOrDefault();
     }
 
     public sealed class GameObject : Object
@@ -260,38 +208,22 @@ namespace UnityEngine
 
         public bool activeInHierarchy => activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
-        public void SetActive(bool value)
-        {
-            activeSelf = value;
-        }
+        public void SetActive(bool value) => activeSelf = value;
 
         public T AddComponent<T>() where T : Component, new()
         {
-            T component = new T();
-            component.gameObject = this;
+            T component = new T { gameObject = this };
             components.Add(component);
             return component;
         }
 
-        public T GetComponent<T>()
-        {
-            return components.OfType<T>().FirstOrDefault();
-        }
+        public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
 
-        public bool CompareTag(string otherTag)
-        {
-            return tag == otherTag;
-        }
+        public bool CompareTag(string otherTag) => tag == otherTag;
 
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            return FindGameObjectsWithTag(tag).FirstOrDefault();
-        }
+        public static GameObject FindGameObjectWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
 
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            return Engine.scene.Where(o => o.activeInHierarchy && o.tag == tag).ToArray();
-        }
+        public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.scene.Where(o => o.activeInHierarchy && o.tag == tag).ToArray();
 
         /// <summary>
         /// Copies the object with its children and components; fields are copied as they are.
@@ -303,26 +235,17 @@ namespace UnityEngine
             copy.transform.localPosition = transform.localPosition;
             copy.transform.localRotation = transform.localRotation;
             copy.transform.localScale = transform.localScale;
-            foreach (Component component in components.Skip(1))
-            {
-                copy.components.Add(component.CopyTo(copy));
-            }
-            foreach (Transform child in transform.children)
-            {
-                child.gameObject.Copy(copy.transform);
-            }
+            copy.components.AddRange(components.Skip(1).Select(component => component.CopyTo(copy)));
+            transform.children.ForEach(child => child.gameObject.Copy(copy.transform));
             return copy;
         }
 
         internal void Remove()
         {
-            foreach (Transform child in transform.children.ToList())
-            {
-                child.gameObject.Remove();
-            }
+            transform.children.ToList().ForEach(child => child.gameObject.Remove());
             transform.SetParent(null, false);
             destroyed = true;
-            components.ForEach(c => c.destroyed = true);
+            components.ForEach(component => component.destroyed = true);
             Engine.scene.Remove(this);
         }
     }
@@ -335,27 +258,13 @@ namespace UnityEngine
 
         public string tag => gameObject.tag;
 
-        public bool CompareTag(string tag)
-        {
-            return gameObject.CompareTag(tag);
-        }
+        public bool CompareTag(string tag) => gameObject.CompareTag(tag);
 
-        public T GetComponent<T>()
-        {
-            return gameObject.GetComponent<T>();
-        }
+        public T GetComponent<T>() => gameObject.GetComponent<T>();
 
         public T GetComponentInChildren<T>()
         {
-            T found = GetComponent<T>();
-            foreach (Transform child in transform.children)
-            {
-                if (found == null)
-                {
-                    found = child.GetComponentInChildren<T>();
-                }
-            }
-            return found;
+            return new[] { GetComponent<T>() }.Concat(transform.children.Select(child => child.GetComponentInChildren<T>())).FirstOrDefault(found => found != null);
         }
 
         internal virtual Component CopyTo(GameObject owner)
@@ -392,10 +301,7 @@ namespace UnityEngine
             Advance(routine);
         }
 
-        public void StopAllCoroutines()
-        {
-            routines.Clear();
-        }
+        public void StopAllCoroutines() => routines.Clear();
 
         void Advance(Routine routine)
         {
@@ -403,10 +309,7 @@ namespace UnityEngine
             {
                 routines.Remove(routine);
             }
-            else
-            {
-                routine.wake = Engine.now + (routine.steps.Current is WaitForSeconds wait ? wait.seconds : 0);
-            }
+            routine.wake = Engine.now + (routine.steps.Current is WaitForSeconds wait ? wait.seconds : 0);
         }
 
         /// <summary>
@@ -440,10 +343,7 @@ namespace UnityEngine
     {
         internal readonly float seconds;
 
-        public WaitForSeconds(float seconds)
-        {
-            this.seconds = seconds;
-        }
+        public WaitForSeconds(float seconds) => this.seconds = seconds;
     }
 
     public static class Time
@@ -479,7 +379,7 @@ namespace UnityEngine
 
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
 
-        public static float GetAxis(string axis) => axes.TryGetValue(axis, out float value) ? value : 0f;
+        public static float GetAxis(string axis) => axes.GetValueOrDefault(axis);
 
         public static void Press(KeyCode key) => pressed.Add(key);
 
@@ -494,8 +394,8 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            pressed.Clear();
-            down.Clear();
+            NextFrame();
+            NextFrame();
             axes.Clear();
         }
     }

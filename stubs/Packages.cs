@@ -36,7 +36,7 @@ namespace UnityEngine.AI
         internal void Move(float deltaTime)
         {
             Vector3 way = Ground(destination - transform.position);
-            if (!hasPath || speed <= 0)
+            if (!enabled || !hasPath || speed <= 0)
             {
                 return;
             }

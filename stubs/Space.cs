@@ -22,7 +22,6 @@ namespace UnityEngine
         public static Vector3 zero => new Vector3(0, 0, 0);
         public static Vector3 one => new Vector3(1, 1, 1);
         public static Vector3 forward => new Vector3(0, 0, 1);
-        public static Vector3 right => new Vector3(1, 0, 0);
 
         public float this[int axis] => axis == 0 ? x : axis == 1 ? y : z;
 
@@ -35,11 +34,15 @@ namespace UnityEngine
         public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
         public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
 
+        // Equal within a small tolerance, as in Unity.
+        public static bool operator ==(Vector3 a, Vector3 b) => (a - b).magnitude < 1e-5f;
+        public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
+
+        public override bool Equals(object other) => other is Vector3 v && this == v;
+
+        public override int GetHashCode() => base.GetHashCode();
+
         public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
-
-        public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
-
-        public override string ToString() => $"({x:F2}, {y:F2}, {z:F2})";
     }
 
     /// <summary>
@@ -220,7 +223,7 @@ namespace UnityEngine
 
         public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers)
         {
-            return Cast(start, Vector3.zero, end - start, out hitInfo, Vector3.Distance(start, end), layerMask);
+            return Cast(start, Vector3.zero, end - start, out hitInfo, (end - start).magnitude, layerMask);
         }
 
         /// <summary>
@@ -321,8 +324,6 @@ namespace UnityEngine
     public struct Color
     {
         public float r;
-        public float g;
-        public float b;
 
         public static Color red => new Color { r = 1 };
     }
