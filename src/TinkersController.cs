@@ -117,6 +117,8 @@ public class TinkersController : MonoBehaviour
         // this object. Any other target just returns to Idle.
         if (State == ETinkerState.Hunting && Target && _NavMeshAgent.remainingDistance <= 2f)
         {
+            // The lock timer stops first, so the Idle timer that SetState starts below still runs.
+            StopAllCoroutines();
             if (bIsHuntingPlayer)
             {
                 JumpScareController.StartJumpScare();
@@ -128,7 +130,6 @@ public class TinkersController : MonoBehaviour
                 _NavMeshAgent.ResetPath();
             }
 
-            StopAllCoroutines();
             // Clearing the lock stops the follow below from steering toward the target.
             bTargetLocked = false;
         }

@@ -68,6 +68,8 @@ public class CreatureTests
         Assert.True(level.Tinker.activeSelf);
         Assert.False(tinker.bTargetLocked);
         Assert.Equal(0, agent.remainingDistance);
+        Engine.Run(2);
+        Assert.Equal(tinker.PatrolSpeed, agent.speed);
     }
 
     /// <summary>
