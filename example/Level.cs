@@ -40,6 +40,7 @@ public class Level
         // Player
         GameObject popUp = Text("InteractPopUp", "Press E", null).gameObject;
         level.Player = Make("Player", new Vector3(0, 1, 0), null, "Player");
+        // A layer of its own, which the Tinker looks for.
         level.Player.layer = 3;
         Box(level.Player, Vector3.zero, new Vector3(0.6f, 2, 0.6f), false);
         level.Player.AddComponent<FirstPersonController>();
@@ -121,7 +122,7 @@ public class Level
         Add<RandomNoise>(ambience, ("audioClips", Clips(2, "Creak", "Whisper", "Drip")));
         GameObject jumpScare = Make("JumpScare", Vector3.zero, null, "JumpScare");
         jumpScare.AddComponent<JumpScareController>();
-        Text("JumpScareImage", "THE TINKER", jumpScare.transform);
+        Make("JumpScareImage", Vector3.zero, jumpScare.transform).SetActive(false);
 
         // The level starts: the scripts start and place the dolls, which start in the next frame.
         Engine.Run(2 * Engine.StepTime);

@@ -116,15 +116,19 @@ public class CreatureTests
     public void TheMonkeyTouchedCriesOnceAndSendsTheTinker()
     {
         NavMeshAgent monkey = level.Monkey.GetComponent<NavMeshAgent>();
-        for (int i = 0; i < 2; i++)
+        void Touch()
         {
             level.Player.transform.position = level.Monkey.transform.position + new Vector3(0, 1, 0);
             Engine.Step();
             level.Player.transform.position = Vector3.zero;
             Engine.Step();
         }
-        Assert.Equal(1, Play.Count("[sound] MonkeyModel plays MonkeyScreech"));
+        Touch();
         Assert.True(tinker.bTargetLocked && !tinker.bIsHuntingPlayer);
+        tinker.bTargetLocked = false;
+        Touch();
+        Assert.False(tinker.bTargetLocked);
+        Assert.Equal(1, Play.Count("[sound] MonkeyModel plays MonkeyScreech"));
         Assert.Equal(0, monkey.speed);
         Engine.Run(4.2f);
         Assert.Equal(0.45f, monkey.speed);

@@ -27,6 +27,7 @@ public class DollTests
         Level.Add<DollController>(new GameObject("Dolls"), ("numberOfDollsToSpawn", 3), ("dollPrefabs", new[] { prefab, prefab, prefab }), ("possibleSpawnLocations", points));
         Engine.Step();
         Assert.Equal(2, GameObject.FindGameObjectsWithTag("Interact").Count(o => o.name == "Doll(Clone)"));
+        Assert.DoesNotContain(Engine.Lines, line => line.StartsWith("[error]"));
     }
 
     [Fact]
