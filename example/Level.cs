@@ -139,9 +139,14 @@ public class Level
     /// </summary>
     public string Status()
     {
-        IEnumerable<string> dolls = GameObject.FindGameObjectsWithTag("Interact").Where(o => o.GetComponent<DialogueController>() != null).Select(o => $"{o.name} {At(o)}");
+        IEnumerable<string> dolls = StandingDolls().Select(doll => $"{doll.name} {At(doll)}");
         string crouched = Player.transform.localScale.y < 1 ? " crouched" : "";
         return $"player {At(Player)}{crouched}, Tinker {(Tinker.activeSelf ? At(Tinker) : "switched off")}, monkey {At(Monkey)}, dolls: {string.Join(", ", dolls)}";
+    }
+
+    public static GameObject[] StandingDolls()
+    {
+        return GameObject.FindGameObjectsWithTag("Interact").Where(o => o.GetComponent<DialogueController>() != null).ToArray();
     }
 
     /// <summary>

@@ -52,8 +52,6 @@ namespace UnityEngine
     {
         float yaw;
 
-        public static Quaternion identity => default;
-
         public static Quaternion LookRotation(Vector3 forward) => new Quaternion { yaw = (float)(Math.Atan2(forward.x, forward.z) * 180 / Math.PI) };
 
         public static Quaternion Inverse(Quaternion q) => new Quaternion { yaw = -q.yaw };

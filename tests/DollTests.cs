@@ -11,7 +11,7 @@ public class DollTests
     [Fact]
     public void EachDollStandsOnItsOwnSpawnPoint()
     {
-        Vector3[] places = Play.Dolls().Select(doll => doll.transform.position).ToArray();
+        Vector3[] places = Level.StandingDolls().Select(doll => doll.transform.position).ToArray();
         Assert.Equal(3, places.Distinct().Count());
         Assert.All(places, place => Assert.True(Mathf.Abs(place.x) == 6 && Mathf.Abs(place.z) == 6));
         Assert.Equal(3, level.Dolls.numberOfCodesNeeded);
@@ -33,7 +33,7 @@ public class DollTests
     [Fact]
     public void AMovedDollTakesAFreePointAndFreesItsOwn()
     {
-        GameObject[] dolls = Play.Dolls();
+        GameObject[] dolls = Level.StandingDolls();
         Vector3 first = dolls[0].transform.position;
         level.Dolls.MoveDoll(dolls[0].transform);
         level.Dolls.MoveDoll(dolls[1].transform);
@@ -50,10 +50,10 @@ public class DollTests
     [Fact]
     public void TheRightAnswerCountsTheCodeAndTakesTheDoll()
     {
-        GameObject doll = Play.Dolls()[0];
+        GameObject doll = Level.StandingDolls()[0];
         Play.Ask(level, doll);
         string[] shown = level.AnswerButtons.Select(button => button.GetComponent<TMPro.TextMeshProUGUI>().text).ToArray();
-        Assert.Equal(Level.Riddles[doll.name[4] - '1'].Skip(1).OrderBy(a => a), shown.OrderBy(a => a));
+        Assert.Equal(Play.Answers(doll).OrderBy(a => a), shown.OrderBy(a => a));
         level.Do("click " + Play.Button(level, doll, true));
         Assert.True(doll == null);
         Assert.Equal(1, level.Dolls.codesCollected);
@@ -68,7 +68,7 @@ public class DollTests
     [Fact]
     public void AWrongAnswerMovesTheDollAndSendsTheTinker()
     {
-        GameObject doll = Play.Dolls()[0];
+        GameObject doll = Level.StandingDolls()[0];
         Vector3 was = doll.transform.position;
         Play.Ask(level, doll);
         level.Do("click " + Play.Button(level, doll, false));
@@ -82,7 +82,7 @@ public class DollTests
     [Fact]
     public void AskedAgainOnlyTheAnswerNowShownRuns()
     {
-        GameObject doll = Play.Dolls()[0];
+        GameObject doll = Level.StandingDolls()[0];
         for (int i = 0; i < 10; i++)
         {
             doll.GetComponent<DialogueController>().Interact();

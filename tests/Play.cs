@@ -14,7 +14,7 @@ static class Play
 {
     public static int Count(string text) => Engine.Lines.Count(line => line.Contains(text));
 
-    public static GameObject[] Dolls() => GameObject.FindGameObjectsWithTag("Interact").Where(o => o.GetComponent<DialogueController>()).ToArray();
+    public static string[] Answers(GameObject doll) => Level.Riddles[doll.name[4] - '1'].Skip(1).ToArray();
 
     /// <summary>
     /// Walks up to the doll, aims at it and presses E.
@@ -32,7 +32,7 @@ static class Play
     /// </summary>
     public static int Button(Level level, GameObject doll, bool right)
     {
-        string answer = Level.Riddles[doll.name[4] - '1'][1];
+        string answer = Answers(doll)[0];
         return 1 + System.Array.FindIndex(level.AnswerButtons, button => (button.GetComponent<TextMeshProUGUI>().text == answer) == right);
     }
 }

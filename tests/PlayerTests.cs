@@ -39,7 +39,7 @@ public class PlayerTests
     [Fact]
     public void EOnADollOpensItsRiddle()
     {
-        Play.Ask(level, Play.Dolls()[0]);
+        Play.Ask(level, Level.StandingDolls()[0]);
         Assert.Contains("[screen] shown DialogueCanvas", Engine.Lines);
         Assert.False(level.Player.GetComponent<FirstPersonController>().enabled);
         Assert.Equal(CursorLockMode.None, Cursor.lockState);
