@@ -308,6 +308,7 @@ namespace UnityEngine
             if (!routine.steps.MoveNext())
             {
                 routines.Remove(routine);
+                return;
             }
             routine.wake = Engine.now + (routine.steps.Current is WaitForSeconds wait ? wait.seconds : 0);
         }

@@ -35,11 +35,11 @@ namespace UnityEngine.AI
 
         internal void Move(float deltaTime)
         {
-            Vector3 way = Ground(destination - transform.position);
             if (!enabled || !hasPath || speed <= 0)
             {
                 return;
             }
+            Vector3 way = Ground(destination - transform.position);
             if (way.magnitude <= speed * deltaTime)
             {
                 transform.position = new Vector3(destination.x, transform.position.y, destination.z);

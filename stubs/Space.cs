@@ -240,9 +240,9 @@ namespace UnityEngine
         {
             hitInfo = default;
             Vector3 way = direction.normalized;
-            foreach (Collider collider in Engine.Live<Collider>())
+            foreach (Collider collider in Colliders())
             {
-                if (!collider.enabled || (layerMask & 1 << collider.gameObject.layer) == 0)
+                if ((layerMask & 1 << collider.gameObject.layer) == 0)
                 {
                     continue;
                 }
@@ -255,6 +255,8 @@ namespace UnityEngine
             }
             return hitInfo.collider != null;
         }
+
+        static List<Collider> Colliders() => Engine.Live<Collider>().FindAll(collider => collider.enabled);
 
         /// <summary>
         /// How far along the way the ray enters the box, or -1 when it misses or starts inside.
@@ -285,7 +287,7 @@ namespace UnityEngine
         /// </summary>
         internal static void Triggers()
         {
-            List<Collider> colliders = Engine.Live<Collider>().FindAll(c => c.enabled);
+            List<Collider> colliders = Colliders();
             HashSet<(Collider, Collider)> current = new HashSet<(Collider, Collider)>();
             for (int i = 0; i < colliders.Count; i++)
             {
