@@ -35,6 +35,9 @@ public class HuntingMusicController : MonoBehaviour
 
     void PlayHuntingMusic()
     {
+        // A hunt that starts again during the fade brings the music back to its starting volume.
+        audioSource.volume = initialVolume;
+        elapsedFadeTime = 0f;
         if (!audioSource.isPlaying)
         {
             audioSource.Play(); 

@@ -79,6 +79,8 @@ public class MonkeyController : MonoBehaviour
                 _Animator.SetTrigger("bIsAlert");
                 _Animator.ResetTrigger("bIsIdle");
                 _Animator.ResetTrigger("bIsWalking");
+                // A running Idle timer stops, so it can't end the alert early.
+                StopAllCoroutines();
                 StartCoroutine(Alarmed());
 
                 // Speed 0 holds the monkey in place while alerted. Only the Patrolling entry sets

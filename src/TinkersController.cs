@@ -111,6 +111,7 @@ public class TinkersController : MonoBehaviour
         // End Hunt if destination reached
         if (State == ETinkerState.Hunting && Target == null && _NavMeshAgent.remainingDistance == 0) {
             SetState(ETinkerState.Idle);
+            bIsHuntingPlayer = false;
         }
 
         // Within 2 units of a live target, a player hunt ends with the jump scare and disables

@@ -52,7 +52,14 @@ public class CreatureTests
     [Fact]
     public void TouchingTheTinkerEndsInTheJumpScare()
     {
-        level.Player.transform.position = new Vector3(12, 1, 11.5f);
+        // A player hunt whose lock ran out before the Tinker came near is over.
+        HuntUnseen(level.Player);
+        level.Player.transform.position = new Vector3(12, 1, 6);
+        Engine.Run(1);
+        level.Player.transform.position = Vector3.zero;
+        Engine.Run(1);
+        Assert.True(level.Tinker.activeSelf);
+        level.Player.transform.position = level.Tinker.transform.position + new Vector3(0, 1, -0.5f);
         Engine.Run(0.1f);
         Assert.False(level.Tinker.activeSelf);
         Assert.Contains("[screen] shown JumpScareImage", Engine.Lines);
