@@ -19,7 +19,7 @@ public class CrouchController : MonoBehaviour
     {
         if (isCrouching)
         {
-            transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
+            transform.localScale = Vector3.one;
         }
         else
         {
