@@ -42,12 +42,12 @@ public class InteractionRayCast : MonoBehaviour
         {
             // Bit mask for the Ignore Raycast layer. It is inverted in the cast so every other
             // layer can be hit.
-            LayerMask interactLayerMask = 1 << LayerMask.NameToLayer("Ignore Raycast");
+            LayerMask ignoreRaycastLayerMask = 1 << LayerMask.NameToLayer("Ignore Raycast");
             Ray ray = new Ray(playerCamera.transform.position, playerCamera.transform.forward);
             RaycastHit hit;
 
             // Check if the ray hits anything within the specified distance
-            if (Physics.Raycast(ray, out hit, raycastDistance, ~interactLayerMask))
+            if (Physics.Raycast(ray, out hit, raycastDistance, ~ignoreRaycastLayerMask))
             {
                 if (hit.collider.CompareTag("Interact"))
                 {
